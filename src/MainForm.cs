@@ -33,7 +33,9 @@ internal sealed class MainForm : Form
             Width = 360,
             ReadOnly = true,
             Text = "",
+#if NET
             PlaceholderText = "아직 폴더를 선택하지 않았습니다"
+#endif
         };
 
         var browseButton = new Button
@@ -74,7 +76,9 @@ internal sealed class MainForm : Form
         {
             Description = "hoyhoit을 실행할 폴더를 고르세요 (새 폴더를 만들 수도 있습니다).",
             ShowNewFolderButton = true,
+#if NET
             UseDescriptionForTitle = true
+#endif
         };
 
         if (dialog.ShowDialog(this) == DialogResult.OK)

@@ -9,7 +9,9 @@ internal static class Program
     private static void Main()
     {
         // These must run before any window is created or they have no effect.
+#if NET
         Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
         Application.Run(new MainForm());
