@@ -66,7 +66,8 @@ public class MainFormTests : IDisposable
 
     private void WriteHoyhoit()
     {
-        File.WriteAllText(_hoyhoitPath, $"#!/bin/sh\npwd > '{_recordPath}'\n");
+        // Written aside and renamed, so the record never shows up half written.
+        File.WriteAllText(_hoyhoitPath, $"#!/bin/sh\npwd > '{_recordPath}.part' && mv '{_recordPath}.part' '{_recordPath}'\n");
         Process.Start("chmod", $"+x \"{_hoyhoitPath}\"")!.WaitForExit();
     }
 
