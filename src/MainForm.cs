@@ -112,7 +112,9 @@ internal sealed class MainForm : Form
         var startInfo = new ProcessStartInfo
         {
             FileName = "cmd.exe",
-            Arguments = $"/k \"{exePath}\"",
+            // With /s cmd strips only the outer pair of quotes, so the inner pair keeps a path with
+            // spaces, parentheses or & whole.
+            Arguments = $"/s /k \"\"{exePath}\"\"",
             WorkingDirectory = targetFolder,
             UseShellExecute = true
         };
